@@ -1,0 +1,7 @@
+namespace SMSPanel.CandooWebService
+{
+    public class CandooCreditRequest
+    {
+        public string token { get; set; }
+    }
+}

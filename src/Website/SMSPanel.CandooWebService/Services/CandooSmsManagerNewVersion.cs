@@ -1,0 +1,256 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using RestSharp;
+using SMSPanel.Common;
+using Slack.Services;
+
+namespace SMSPanel.CandooWebService
+{
+    public class CandooSmsManagerNewVersion
+    {
+        public const string BlackListAndNewsOffWord = "لغو11";
+        public const int SysavikUserId = 2191;
+        public const int TaldeviaUserId = 2201;
+
+        private const string sendURL = "https://api.candoosms.com/api/v3.0.1/send";
+        private const string getStatusURL = "https://api.candoosms.com/api/v3.0.1/get-status";
+        private const string getCreditURL = "https://api.candoosms.com/api/v3.0.1/balance";
+        private readonly string _password;
+        private readonly string _username;
+        private readonly string _apiToken;
+        private const int MaxRetryCountForDelivery = 5;
+        private int _retryCount;
+        private int _maxRetryCount = 10;
+
+        public CandooSmsManagerNewVersion
+        (string username, string password)
+        {
+            if (username.Equals("daltatra_vip"))
+            {
+                _apiToken =
+                    "YOUR_FIRST_ACCOUNT_API_TOKEN";
+            }
+            if (username.Equals("evvevel"))
+            {
+                _apiToken =
+                    "YOUR_SECOND_ACCOUNT_API_TOKEN";
+            }
+
+        }
+        
+        #region Candoo_NewVersion
+        public List<ReturnDataNewVersion> SendGroupSms(CandooSendSmsRequest requestModel)
+        {
+            if (requestModel == null)
+            {
+                throw new ArgumentNullException("requestModel");
+            }
+
+            var responseContent = string.Empty;
+            var client = new RestClient(sendURL);
+            client.Timeout = -1;
+
+
+            if (requestModel.Sender == "988004")
+            {
+                requestModel.Messages = requestModel.Messages.Replace(BlackListAndNewsOffWord, "");
+            }
+
+            var request = new RestRequest(Method.POST);
+            try
+            {
+                var _messages = requestModel.CellPhones;
+                var _messageBody = requestModel.Messages;
+                var _messageInOutID = requestModel.SmsInOutBoxID;
+
+                var candooMessageList = new List<CandooMessageNewVersion>();
+
+                for (int i = 0; i < _messages.Length; i++)
+                {
+                    candooMessageList.Add(new CandooMessageNewVersion()
+                    {
+                        body = _messageBody,
+                        customerId = _messageInOutID,
+                        recipient = _messages[i],
+                        srcNum = requestModel.Sender
+                    });
+                }
+                var jsonItem = JsonConvert.SerializeObject(candooMessageList);
+                request.AddHeader("Content-Type", "application/json");
+                request.AddHeader("x-api-key", _apiToken);
+                request.AddParameter("text/plain", jsonItem, ParameterType.RequestBody);
+                IRestResponse response = client.Execute(request);
+                responseContent = response.Content;
+                return JsonConvert.DeserializeObject<List<ReturnDataNewVersion>>(response.Content);
+            }
+            catch (Exception e)
+            {
+                QuickLog.Log("Candoo SendGroupNew Error",
+                    string.Format($"SMSInOutBoxId = {requestModel.SmsInOutBoxID} vs ErMsg = {e.Message}") +
+                    "ResponseContent=" + responseContent, "");
+                SlackNotification.SendMessageToSlack(
+                    $"SendGroupNew Error SMSInOutBoxId = {requestModel.SmsInOutBoxID}" + "Message=" +
+                    e.Message + "ResponseContent=" + responseContent, "smspanel");
+
+                throw;
+            }
+        }
+
+        public List<ReturnDataNewVersion> SendSmsLikeToLike(CandooSendSmsLikeToLikeRequest requestModel)
+        {
+            if (requestModel == null)
+            {
+                throw new ArgumentNullException("requestModel");
+            }
+
+            var responseContent = string.Empty;
+            var client = new RestClient(sendURL);
+            client.Timeout = -1;
+
+            var request = new RestRequest(Method.POST);
+            try
+            {
+                var _messages = requestModel.CellPhones;
+                var _messagesBodyList = requestModel.Messages;
+                var _messageInOutID = requestModel.SmsInOutBoxID;
+
+                var candooMessageList = new List<CandooMessageNewVersion>();
+
+                for (int i = 0; i < _messages.Length; i++)
+                {
+                    candooMessageList.Add(new CandooMessageNewVersion()
+                    {
+                        body =
+                            requestModel.Sender[i] == "988004"
+                                ? _messagesBodyList[i].Replace(BlackListAndNewsOffWord, "")
+                                : _messagesBodyList[i],
+                        customerId = _messageInOutID[i],
+                        recipient = _messages[i],
+                        srcNum = requestModel.Sender[i]
+                    });
+                }
+                var jsonItem = JsonConvert.SerializeObject(candooMessageList);
+                request.AddHeader("Content-Type", "application/json");
+                request.AddHeader("x-api-key", _apiToken);
+                request.AddParameter("text/plain", jsonItem, ParameterType.RequestBody);
+                IRestResponse response = client.Execute(request);
+                responseContent = response.Content;
+                return JsonConvert.DeserializeObject<List<ReturnDataNewVersion>>(response.Content);
+            }
+            catch (Exception e)
+            {
+                QuickLog.Log("Candoo SendSmsLikeToLike Error",
+                    string.Format($"SMSInOutBoxId = {requestModel.SmsInOutBoxID[0]} vs ErMsg = {e.Message}") +
+                    "ResponseContent=" + responseContent, "");
+                SlackNotification.SendMessageToSlack(
+                    $"SendSmsLikeToLike Error SMSInOutBoxId = {requestModel.SmsInOutBoxID[0]}" + "Message=" +
+                    e.Message + "ResponseContent=" + responseContent, "smspanel");
+                throw;
+            }
+        }
+
+      
+
+        public List<CandooDeliveryModelNewVersion> GetDelivery(string[] refIds)
+        {
+            if (refIds == null)
+            {
+                throw new ArgumentNullException("refIds");
+            }
+            var client = new RestClient(getStatusURL);
+            client.Timeout = -1;
+
+            var request = new RestRequest(Method.POST);
+
+            try
+            {
+                int retryCount = MaxRetryCountForDelivery;
+                bool success = false;
+                while (!success && retryCount > 0)
+                {
+                    if (retryCount != MaxRetryCountForDelivery) System.Threading.Thread.Sleep(100);
+                    retryCount--;
+                    string[] operatorIds = refIds;
+                    request.AddHeader("Content-Type", "application/json");
+                    request.AddHeader("x-api-key", _apiToken);
+                    string jsonItem = JsonConvert.SerializeObject(operatorIds);
+                    request.AddParameter("application/json", jsonItem, ParameterType.RequestBody);
+                    IRestResponse response = client.Execute(request);
+                    var response1 = JsonConvert.DeserializeObject<List<CandooDeliveryModelNewVersion>>(response.Content);
+                    success = true;
+                    return response1;
+                }
+                return null;
+            }
+            catch (Exception e)
+            {
+                QuickLog.Log("GetDeliveryNewVersion-Exception", "message:" + e.Message, "");
+
+                throw;
+            }
+        }
+
+
+        public string GetCandooBalance()
+        {
+            _retryCount++;
+            var client = new RestClient(getCreditURL);
+            client.Timeout = -1;
+            var request = new RestRequest(Method.POST);
+            try
+            {
+                request.AddHeader("Content-Type", "application/json");
+                request.AddHeader("x-api-key", _apiToken);
+                var response = client.Execute(request);
+                return response.Content;
+            }
+            catch (Exception e)
+            {
+                if (_retryCount < _maxRetryCount)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    GetCandooBalance();
+                }
+                else
+                {
+                    QuickLog.Log("Candoo-GetBalanceError",
+                        "User=" + _username + ", Message=" + e.Message, "");
+                   return "-1";
+                }
+            }
+            return "-1";
+        }
+
+        public CandooIncomingMessageModel GetIncomingMessage(string receiverNumebr)
+        {
+            try
+            {
+                var requestModel = new CandooIncomingMessageRequestModel();
+                requestModel.username = _username;
+                requestModel.password = _password;
+                requestModel.method = "getInbound";
+                requestModel.number = receiverNumebr;
+
+                var client = new RestClient(sendURL);
+                client.Timeout = -1;
+                var request = new RestRequest(Method.POST);
+                var jsonItem = JsonConvert.SerializeObject(requestModel);
+                request.AddHeader("Content-Type", "application/json");
+                request.AddParameter("application/json", jsonItem, ParameterType.RequestBody);
+                var response = client.Execute(request);
+                var responseModel = JsonConvert.DeserializeObject<CandooIncomingMessageModel>(response.Content);
+                return responseModel;
+            }
+            catch (Exception)
+            {
+                QuickLog.Log("Candoo-GetIncomingMessage",
+                    "Number=" + receiverNumebr , "");
+                var responseModel2 = new CandooIncomingMessageModel();
+                responseModel2.code = 404;
+                return responseModel2;
+            }
+        }
+        #endregion
+    }
+}
