@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Threading;
 using Newtonsoft.Json;
 using RestSharp;
@@ -14,7 +15,7 @@ namespace SMSPanel.CandooWebService
         public const int SysavikUserId = 2191;
         public const int TaldeviaUserId = 2201;
         private const string loginURL = "https://my.candoosms.com:443/services/login";
-        private const string sendURL = "https://my.candoosms.com/services/rest/index.php";
+        private static string sendURL => ConfigurationManager.AppSettings["CandooServiceUrl"] ?? "https://my.candoosms.com/services/rest/index.php";
         private const string bulkURL = "http://my.candoosms.com:443/services/SendMultiple";
         private readonly string _password;
         private readonly string _username;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using Newtonsoft.Json;
 using RestSharp;
 using SMSPanel.Common;
@@ -13,9 +14,10 @@ namespace SMSPanel.CandooWebService
         public const int SysavikUserId = 2191;
         public const int TaldeviaUserId = 2201;
 
-        private const string sendURL = "https://api.candoosms.com/api/v3.0.1/send";
-        private const string getStatusURL = "https://api.candoosms.com/api/v3.0.1/get-status";
-        private const string getCreditURL = "https://api.candoosms.com/api/v3.0.1/balance";
+        private static string apiURL => ConfigurationManager.AppSettings["CandooApiUrl"] ?? "https://api.candoosms.com/api/v3.0.1";
+        private static string sendURL => apiURL + "/send";
+        private static string getStatusURL => apiURL + "/get-status";
+        private static string getCreditURL => apiURL + "/balance";
         private readonly string _password;
         private readonly string _username;
         private readonly string _apiToken;
@@ -26,6 +28,8 @@ namespace SMSPanel.CandooWebService
         public CandooSmsManagerNewVersion
         (string username, string password)
         {
+            _username = username;
+            _password = password;
             if (username.Equals("daltatra_vip"))
             {
                 _apiToken =
