@@ -91,7 +91,7 @@ namespace SMSPanel.CandooWebService
             catch (Exception e)
             {
                 QuickLog.Log("Candoo SendGroupNew Error",
-                    string.Format($"SMSInOutBoxId = {requestModel.SmsInOutBoxID} vs ErMsg = {e.Message}") +
+                    $"SMSInOutBoxId = {requestModel.SmsInOutBoxID} vs ErMsg = {e.Message}" +
                     "ResponseContent=" + responseContent, "");
                 SlackNotification.SendMessageToSlack(
                     $"SendGroupNew Error SMSInOutBoxId = {requestModel.SmsInOutBoxID}" + "Message=" +
@@ -145,7 +145,7 @@ namespace SMSPanel.CandooWebService
             catch (Exception e)
             {
                 QuickLog.Log("Candoo SendSmsLikeToLike Error",
-                    string.Format($"SMSInOutBoxId = {requestModel.SmsInOutBoxID[0]} vs ErMsg = {e.Message}") +
+                    $"SMSInOutBoxId = {requestModel.SmsInOutBoxID[0]} vs ErMsg = {e.Message}" +
                     "ResponseContent=" + responseContent, "");
                 SlackNotification.SendMessageToSlack(
                     $"SendSmsLikeToLike Error SMSInOutBoxId = {requestModel.SmsInOutBoxID[0]}" + "Message=" +
