@@ -63,7 +63,7 @@ namespace CandooServer
             }
             if (path.EndsWith("/get-status"))
             {
-                return (200, request.Select(id => Messages.FirstOrDefault(m => m.Id.ToString() == (string)id))
+                return (200, request.Select(Find)
                     .Zip(request, (m, id) => new { messageId = (string)id, customerId = m?.CustomerId, status = m == null ? -1 : 1 }).ToList());
             }
             if (path.EndsWith("/balance"))
@@ -93,7 +93,7 @@ namespace CandooServer
                     return (200, new
                     {
                         code = 200, message = "ok",
-                        data = request["serverIds"].Select(id => Messages.FirstOrDefault(m => m.Id.ToString() == (string)id))
+                        data = request["serverIds"].Select(Find)
                             .Zip(request["serverIds"], (m, id) => new { serverId = (string)id, customerId = m?.CustomerId.ToString(), Status = m == null ? "NotFound" : "Delivered" }).ToList()
                     });
                 case "getbalance":
@@ -113,6 +113,11 @@ namespace CandooServer
         private static int Credit(string account)
         {
             return Credits.TryGetValue(account, out var credit) ? credit : StartingCredit;
+        }
+
+        private static StoredMessage Find(JToken id)
+        {
+            return Messages.FirstOrDefault(m => m.Id.ToString() == (string)id);
         }
 
         private static StoredMessage Store(string account, string sender, string recipient, string body, int customerId)
