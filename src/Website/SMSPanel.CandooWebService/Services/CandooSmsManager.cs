@@ -80,7 +80,7 @@ namespace SMSPanel.CandooWebService
             catch (Exception e)
             {
                 QuickLog.Log("Candoo Send Group Error",
-                    "Sender = " + request.Sender + ", " + string.Format($"SMSInOutBoxId = {request.SmsInOutBoxID}") +
+                    "Sender = " + request.Sender + ", " + $"SMSInOutBoxId = {request.SmsInOutBoxID}" +
                     "Message=" + e.Message, "");
                 SlackNotification.SendMessageToSlack(
                     "Candoo Send Group Error from = " + request.Sender + ", " +
