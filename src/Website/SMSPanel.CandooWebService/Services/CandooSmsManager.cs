@@ -52,21 +52,18 @@ namespace SMSPanel.CandooWebService
             var restRequest = new RestRequest(Method.POST);
             try
             {
-                var _messages = request.CellPhones;
-                var _messageBody = request.Messages;
-                var _messageInOutID = request.SmsInOutBoxID;
                 var candooBulkSmsItem = new CandooBulkSmsItem();
                 candooBulkSmsItem.messages = new List<CandooMessage>();
                 candooBulkSmsItem.username = _username;
                 candooBulkSmsItem.password = _password;
                 candooBulkSmsItem.method = "send";
-                for (int i = 0; i < _messages.Length; i++)
+                for (int i = 0; i < request.CellPhones.Length; i++)
                 {
                     candooBulkSmsItem.messages.Add(new CandooMessage()
                     {
-                        body = _messageBody,
-                        customerId = _messageInOutID,
-                        recipient = _messages[i],
+                        body = request.Messages,
+                        customerId = request.SmsInOutBoxID,
+                        recipient = request.CellPhones[i],
                         sender = request.Sender
                     });
                 }
@@ -103,24 +100,21 @@ namespace SMSPanel.CandooWebService
             var restRequest = new RestRequest(Method.POST);
             try
             {
-                var _messages = request.CellPhones;
-                var _messagesBodyList = request.Messages;
-                var _messageInOutID = request.SmsInOutBoxID;
                 var candooBulkSmsItem = new CandooBulkSmsItem();
                 candooBulkSmsItem.messages = new List<CandooMessage>();
                 candooBulkSmsItem.username = _username;
                 candooBulkSmsItem.password = _password;
                 candooBulkSmsItem.method = "send";
-                for (int i = 0; i < _messages.Length; i++)
+                for (int i = 0; i < request.CellPhones.Length; i++)
                 {
 
                     candooBulkSmsItem.messages.Add(new CandooMessage()
                     {
                         body = request.Sender[i] == "988004"
-                            ? _messagesBodyList[i].Replace(BlackListAndNewsOffWord, "")
-                            : _messagesBodyList[i],
-                        customerId = _messageInOutID[i],
-                        recipient = _messages[i],
+                            ? request.Messages[i].Replace(BlackListAndNewsOffWord, "")
+                            : request.Messages[i],
+                        customerId = request.SmsInOutBoxID[i],
+                        recipient = request.CellPhones[i],
                         sender = request.Sender[i]
                     });
                 }
@@ -160,13 +154,12 @@ namespace SMSPanel.CandooWebService
                 {
                     if (retryCount != MaxRetryCountForDelivery) System.Threading.Thread.Sleep(100);
                     retryCount--;
-                    var operatorIds = refIds;
                     var deliveryRequest = new CandooDeliveryRequest()
                     {
                         username = _username,
                         password = _password,
                         method = "getstatus_serverId",
-                        serverIds = operatorIds
+                        serverIds = refIds
                     };
                     var jsonItem = JsonConvert.SerializeObject(deliveryRequest);
                     request.AddHeader("Content-Type", "text/plain");

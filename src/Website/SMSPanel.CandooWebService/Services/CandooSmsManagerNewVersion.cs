@@ -64,19 +64,15 @@ namespace SMSPanel.CandooWebService
             var request = new RestRequest(Method.POST);
             try
             {
-                var _messages = requestModel.CellPhones;
-                var _messageBody = requestModel.Messages;
-                var _messageInOutID = requestModel.SmsInOutBoxID;
-
                 var candooMessageList = new List<CandooMessageNewVersion>();
 
-                for (int i = 0; i < _messages.Length; i++)
+                for (int i = 0; i < requestModel.CellPhones.Length; i++)
                 {
                     candooMessageList.Add(new CandooMessageNewVersion()
                     {
-                        body = _messageBody,
-                        customerId = _messageInOutID,
-                        recipient = _messages[i],
+                        body = requestModel.Messages,
+                        customerId = requestModel.SmsInOutBoxID,
+                        recipient = requestModel.CellPhones[i],
                         srcNum = requestModel.Sender
                     });
                 }
@@ -115,22 +111,18 @@ namespace SMSPanel.CandooWebService
             var request = new RestRequest(Method.POST);
             try
             {
-                var _messages = requestModel.CellPhones;
-                var _messagesBodyList = requestModel.Messages;
-                var _messageInOutID = requestModel.SmsInOutBoxID;
-
                 var candooMessageList = new List<CandooMessageNewVersion>();
 
-                for (int i = 0; i < _messages.Length; i++)
+                for (int i = 0; i < requestModel.CellPhones.Length; i++)
                 {
                     candooMessageList.Add(new CandooMessageNewVersion()
                     {
                         body =
                             requestModel.Sender[i] == "988004"
-                                ? _messagesBodyList[i].Replace(BlackListAndNewsOffWord, "")
-                                : _messagesBodyList[i],
-                        customerId = _messageInOutID[i],
-                        recipient = _messages[i],
+                                ? requestModel.Messages[i].Replace(BlackListAndNewsOffWord, "")
+                                : requestModel.Messages[i],
+                        customerId = requestModel.SmsInOutBoxID[i],
+                        recipient = requestModel.CellPhones[i],
                         srcNum = requestModel.Sender[i]
                     });
                 }
@@ -175,10 +167,9 @@ namespace SMSPanel.CandooWebService
                 {
                     if (retryCount != MaxRetryCountForDelivery) System.Threading.Thread.Sleep(100);
                     retryCount--;
-                    string[] operatorIds = refIds;
                     request.AddHeader("Content-Type", "application/json");
                     request.AddHeader("x-api-key", _apiToken);
-                    string jsonItem = JsonConvert.SerializeObject(operatorIds);
+                    string jsonItem = JsonConvert.SerializeObject(refIds);
                     request.AddParameter("application/json", jsonItem, ParameterType.RequestBody);
                     IRestResponse response = client.Execute(request);
                     var response1 = JsonConvert.DeserializeObject<List<CandooDeliveryModelNewVersion>>(response.Content);
