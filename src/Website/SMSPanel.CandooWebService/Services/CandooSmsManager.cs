@@ -230,7 +230,7 @@ namespace SMSPanel.CandooWebService
             return "-2";
         }
 
-        public CandooIncomingMessageModel GetIncomingMessage(string receiverNumebr)
+        public CandooIncomingMessageModel GetIncomingMessage(string receiverNumber)
         {
             try
             {
@@ -238,7 +238,7 @@ namespace SMSPanel.CandooWebService
                 requestModel.username = _username;
                 requestModel.password = _password;
                 requestModel.method = "getInbound";
-                requestModel.number = receiverNumebr;
+                requestModel.number = receiverNumber;
 
                 var client = new RestClient(sendURL);
                 client.Timeout = -1;
@@ -253,10 +253,10 @@ namespace SMSPanel.CandooWebService
             catch (Exception)
             {
                 QuickLog.Log("Candoo-GetIncomingMessage",
-                    "Number=" + receiverNumebr, "");
-                var responseModel2 = new CandooIncomingMessageModel();
-                responseModel2.code = 404;
-                return responseModel2;
+                    "Number=" + receiverNumber, "");
+                var responseModel = new CandooIncomingMessageModel();
+                responseModel.code = 404;
+                return responseModel;
             }
 
         }

@@ -172,9 +172,9 @@ namespace SMSPanel.CandooWebService
                     string jsonItem = JsonConvert.SerializeObject(refIds);
                     request.AddParameter("application/json", jsonItem, ParameterType.RequestBody);
                     IRestResponse response = client.Execute(request);
-                    var response1 = JsonConvert.DeserializeObject<List<CandooDeliveryModelNewVersion>>(response.Content);
+                    var deliveries = JsonConvert.DeserializeObject<List<CandooDeliveryModelNewVersion>>(response.Content);
                     success = true;
-                    return response1;
+                    return deliveries;
                 }
                 return null;
             }
@@ -217,7 +217,7 @@ namespace SMSPanel.CandooWebService
             return "-1";
         }
 
-        public CandooIncomingMessageModel GetIncomingMessage(string receiverNumebr)
+        public CandooIncomingMessageModel GetIncomingMessage(string receiverNumber)
         {
             try
             {
@@ -225,7 +225,7 @@ namespace SMSPanel.CandooWebService
                 requestModel.username = _username;
                 requestModel.password = _password;
                 requestModel.method = "getInbound";
-                requestModel.number = receiverNumebr;
+                requestModel.number = receiverNumber;
 
                 var client = new RestClient(sendURL);
                 client.Timeout = -1;
@@ -240,10 +240,10 @@ namespace SMSPanel.CandooWebService
             catch (Exception)
             {
                 QuickLog.Log("Candoo-GetIncomingMessage",
-                    "Number=" + receiverNumebr , "");
-                var responseModel2 = new CandooIncomingMessageModel();
-                responseModel2.code = 404;
-                return responseModel2;
+                    "Number=" + receiverNumber , "");
+                var responseModel = new CandooIncomingMessageModel();
+                responseModel.code = 404;
+                return responseModel;
             }
         }
         #endregion
